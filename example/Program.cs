@@ -44,6 +44,9 @@ public static class Host
         Effect("spark").OnlyDeactivate = false;
         Effect("puff").OnlyDeactivate = true;
         new GameObject("quit").AddComponent<backscrip>();
+        new GameObject("FB").AddComponent<MyFB>();
+        new GameObject("avatar").AddComponent<UITexture>();
+        new GameObject("avatarSprite").AddComponent<SpriteRenderer>();
     }
 
     static GameObject Inactive(string name)
@@ -137,9 +140,8 @@ public static class Host
             {
                 var value = f.GetValue(c);
                 Console.WriteLine($"{c.GetType().Name}.{f.Name} = {value}");
-                if (value is IList list)
-                    foreach (var item in list)
-                        Console.WriteLine("  " + string.Join(", ", item.GetType().GetFields().Select(i => $"{i.Name} {i.GetValue(item)}")));
+                foreach (var item in value as IList ?? (value is Texture or Sprite ? new[] { value } : []))
+                    Console.WriteLine("  " + string.Join(", ", item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(i => $"{i.Name} {i.GetValue(item)}")));
             }
     }
 }

@@ -50,16 +50,16 @@ public class MyFB : MonoBehaviour
     }
     void Start()
     {
-       
+        FBInit();
     }
     void FBInit()
     {
-        // Nothing shown calls FBInit, so FB.Init must run elsewhere before any FB call here.
         FB.Init(OnInitComplete, OnHideUnity);
     }
     void OnInitComplete()
     {
         Debug.Log("FB.Init completed: Is user logged in? " + FB.IsLoggedIn);
+        GetObjectId();
     }
     void OnHideUnity(bool isGameShown)
     {
@@ -129,6 +129,7 @@ public class MyFB : MonoBehaviour
             }
 
             Debug.Log("LOgin Sucess");
+            GetObjectId();
             return;
         });
 
@@ -163,6 +164,7 @@ public class MyFB : MonoBehaviour
 
             FBPostLevel(level);
             FBGetFriends();
+            GetObjectId();
             return;
         });
     }

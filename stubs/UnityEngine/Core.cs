@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's values and static services: vectors, time, input, screen, GUI, log, PlayerPrefs, levels.
+// Stand-in for the Unity engine's values and services: vectors, time, input, screen, GUI, log, PlayerPrefs, levels, textures, WWW.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 
 namespace UnityEngine;
@@ -118,4 +119,61 @@ public static class Application
     }
 
     public static void Quit() => quitting?.Invoke();
+}
+
+public class Texture : Object
+{
+    public int width, height;
+}
+
+public class Texture2D : Texture
+{
+    public Texture2D(int width, int height)
+    {
+        this.width = width;
+        this.height = height;
+    }
+}
+
+public class Sprite : Object
+{
+    public Texture2D texture;
+    public Rect rect;
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new() { texture = texture, rect = rect };
+}
+
+public class SpriteRenderer : Component
+{
+    public Sprite sprite;
+}
+
+public class Material : Object
+{
+    public Texture mainTexture;
+}
+
+// This machine has no network: an address is answered by the handler that a stand-in registers for its host.
+public class WWW
+{
+    /// <summary>Stand-in only: answers for a path on a host, or null where there is nothing.</summary>
+    public static readonly Dictionary<string, Func<string, byte[]>> hosts = new();
+    public byte[] bytes { get; }
+    public string error { get; }
+    public bool isDone { get; } = true;
+
+    public WWW(string url)
+    {
+        var uri = new Uri(url);
+        bytes = hosts.TryGetValue(uri.Host, out var answer) ? answer(uri.AbsolutePath) : null;
+        error = bytes == null ? "cannot load " + url : null;
+    }
+
+    // Takes the size of a PNG from its header.
+    public void LoadImageIntoTexture(Texture2D texture)
+    {
+        if (bytes == null)
+            return;
+        texture.width = BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(16));
+        texture.height = BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(20));
+    }
 }

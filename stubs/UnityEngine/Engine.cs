@@ -139,14 +139,14 @@ public sealed class Coroutine
     internal Func<bool> ready;
     internal int frame;
 
-    // Runs to the next yield and works out when to go on: null waits a frame, WaitForSeconds waits in scaled time.
+    // Runs to the next yield and works out when to go on: null waits a frame, WaitForSeconds waits in scaled time, a WWW till done.
     internal bool Advance()
     {
         frame = Player.frames;
         if (!routine.MoveNext())
             return false;
         float until = Time.time + ((routine.Current as WaitForSeconds)?.seconds ?? 0);
-        ready = () => Time.time >= until;
+        ready = routine.Current is WWW www ? () => www.isDone : () => Time.time >= until;
         return true;
     }
 }
