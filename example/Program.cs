@@ -38,6 +38,7 @@ public static class Host
         new GameObject("back").AddComponent<backbuttonScript>().BuyAnim = new GameObject("BuyAnim");
         var buy = new GameObject("buy");
         buy.AddComponent<buyLoad>();
+        buy.AddComponent<buyScript>();
         var ball = new GameObject("ball");
         ball.AddComponent<colball>();
         ball.AddComponent<ballmoveScript>();
@@ -45,6 +46,7 @@ public static class Host
         Effect("puff").OnlyDeactivate = true;
         new GameObject("quit").AddComponent<backscrip>();
         new GameObject("FB").AddComponent<MyFB>();
+        new GameObject("store").AddComponent<Purchaser>();
         new GameObject("avatar").AddComponent<UITexture>();
         new GameObject("avatarSprite").AddComponent<SpriteRenderer>();
     }

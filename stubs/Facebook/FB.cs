@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Json = Facebook.MiniJSON.Json;
+using Node = System.Collections.Generic.Dictionary<string, object>;
 
 namespace Facebook.Unity;
 
@@ -52,17 +53,15 @@ public static class FB
     static readonly Dictionary<string, string> people = new();
     static readonly Dictionary<string, int> scores = new();
     static readonly Dictionary<string, string> objects = new();
-    static readonly List<Dictionary<string, object>> requests = new();
-    static byte[] picture;
+    static readonly List<Node> requests = new();
 
     public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
     static string Me => AccessToken.CurrentAccessToken.UserId;
 
     static FB()
     {
-        using var png = new MemoryStream();
-        typeof(FB).Assembly.GetManifestResourceStream("picture.png").CopyTo(png);
-        picture = png.ToArray();
+        var png = typeof(FB).Assembly.GetManifestResourceStream("picture.png");
+        var picture = new BinaryReader(png).ReadBytes((int)png.Length);
         WWW.hosts["graph.facebook.com"] = path => path.Split('/') is [_, var id, "picture"] && people.ContainsKey(id) ? picture : null;
     }
 
@@ -95,7 +94,7 @@ public static class FB
         }
         token.Permissions = token.Permissions.Union(permissions).ToList();
         AccessToken.CurrentAccessToken = token;
-        callback(new Result { RawResult = Json.Serialize(new Dictionary<string, object> { ["user_id"] = Me, ["granted_permissions"] = token.Permissions }) });
+        callback(new Result { RawResult = Json.Serialize(new Node { ["user_id"] = Me }) });
     }
 
     public static void LogOut() => AccessToken.CurrentAccessToken = null;
@@ -105,7 +104,7 @@ public static class FB
         if (Refused(callback, true))
             return;
         bool shared = Ask($"Share \"{linkName}\" {link} on the feed of {(toId == "" ? people[Me] : toId)}? (y/n)") == "y";
-        callback(shared ? new Result { RawResult = Json.Serialize(new Dictionary<string, object> { ["id"] = NewId() }) } : new Result { Cancelled = true });
+        callback(shared ? new Result { RawResult = Json.Serialize(new Node { ["id"] = NewId() }) } : new Result { Cancelled = true });
     }
 
     public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback) =>
@@ -136,8 +135,8 @@ public static class FB
         }
         var sent = to.ToList();
         foreach (var id in sent)
-            requests.Add(new() { ["id"] = NewId(), ["from"] = new Dictionary<string, object> { ["id"] = Me, ["name"] = people[Me] }, ["to"] = id, ["action_type"] = actionType?.ToString().ToLower(), ["object"] = objectId, ["message"] = message });
-        callback(new Result { Cancelled = sent.Count == 0, RawResult = Json.Serialize(new Dictionary<string, object> { ["to"] = sent }) });
+            requests.Add(new() { ["id"] = NewId(), ["from"] = new Node { ["id"] = Me, ["name"] = people[Me] }, ["to"] = id, ["action_type"] = actionType?.ToString().ToLower(), ["object"] = objectId, ["message"] = message });
+        callback(new Result { Cancelled = sent.Count == 0, RawResult = Json.Serialize(new Node { ["to"] = sent }) });
     }
 
     public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
@@ -151,35 +150,37 @@ public static class FB
         {
             (HttpMethod.POST, [_, "objects", _]) => Kept(objects, NewId(), formData["object"]),
             (HttpMethod.GET, [var me, "apprequests"]) => Data(requests.Where(r => (string)r["to"] == me).Select(r => Pick(r, fields))),
-            (HttpMethod.DELETE, [var id]) => requests.RemoveAll(r => (string)r["id"] == id) > 0 ? new Dictionary<string, object> { ["success"] = true } : null,
+            (HttpMethod.DELETE, [var id]) => requests.RemoveAll(r => (string)r["id"] == id) > 0 ? new Node { ["success"] = true } : null,
             (HttpMethod.GET, [var me, "friends"]) => Data(people.Keys.Where(id => id != me).Select(id => Pick(Friend(id), fields))),
             (HttpMethod.POST, [var me, "scores"]) => Kept(scores, me, int.Parse(formData["score"])),
-            (HttpMethod.GET, [var id, "scores"]) => Data(scores.Where(s => s.Key == id).Select(s => new Dictionary<string, object> { ["score"] = s.Value })),
+            (HttpMethod.GET, [var id, "scores"]) => Scores(id),
             _ => null
         };
         callback(answer == null ? new Result { Error = $"{method} {query}: unknown path" } : new Result { RawResult = Json.Serialize(answer) });
     }
 
     // Keeps a value in the Graph and answers its key as the id.
-    static Dictionary<string, object> Kept<T>(Dictionary<string, T> store, string key, T value)
+    static Node Kept<T>(Dictionary<string, T> store, string key, T value)
     {
         store[key] = value;
         return new() { ["id"] = key };
     }
 
-    static Dictionary<string, object> Friend(string id)
+    static Node Friend(string id)
     {
-        var friend = new Dictionary<string, object> { ["id"] = id, ["name"] = people[id] };
-        if (scores.TryGetValue(id, out int score))
-            friend["scores"] = Data(new[] { new Dictionary<string, object> { ["score"] = score } });
+        var friend = new Node { ["id"] = id, ["name"] = people[id] };
+        if (scores.ContainsKey(id))
+            friend["scores"] = Scores(id);
         return friend;
     }
 
+    static Node Scores(string id) => Data(scores.Where(s => s.Key == id).Select(s => new Node { ["score"] = s.Value }));
+
     // The id, and the fields asked for when a query names them.
-    static Dictionary<string, object> Pick(Dictionary<string, object> node, string[] fields) =>
+    static Node Pick(Node node, string[] fields) =>
         node.Where(f => fields == null || f.Key == "id" || fields.Contains(f.Key)).ToDictionary(f => f.Key, f => f.Value);
 
-    static Dictionary<string, object> Data(IEnumerable<object> data) => new() { ["data"] = data.ToList() };
+    static Node Data(IEnumerable<object> data) => new() { ["data"] = data.ToList() };
 
     static string NewId() => (++lastId).ToString();
 
