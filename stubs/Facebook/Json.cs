@@ -34,7 +34,7 @@ public class JSONObject
     public JSONObject GetField(string name) => json.ValueKind == JsonValueKind.Object && json.TryGetProperty(name, out var field) ? new(field) : null;
     public JSONObject this[string index] => GetField(index);
     public JSONObject this[int index] => new(json[index]);
-    public int Count => json.ValueKind == JsonValueKind.Array ? json.GetArrayLength() : json.EnumerateObject().Count();
+    public int Count => json.GetArrayLength();
     public string str => json.ValueKind == JsonValueKind.String ? json.GetString() : null;
     public override string ToString() => json.GetRawText();
 }

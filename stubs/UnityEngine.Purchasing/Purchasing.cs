@@ -55,7 +55,7 @@ public class ConfigurationBuilder
 
 public static class UnityPurchasing
 {
-    /// <summary>Stand-in only: whether the store takes payment; false unless a test sets it.</summary>
+    // Stand-in only: whether the store takes payment; false unless a test sets it.
     public static bool testPays;
 
     public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) => listener.OnInitialized(new Store(listener, builder.products), null);

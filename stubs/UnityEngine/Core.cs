@@ -37,7 +37,7 @@ public static class Time
 
 public static class Input
 {
-    /// <summary>Stand-in only: the keys the host holds down for the next frame.</summary>
+    // Stand-in only: the keys the host holds down for the next frame.
     public static readonly HashSet<string> held = new();
     public static bool GetKey(string name) => held.Contains(name);
 }
@@ -60,7 +60,7 @@ public class GUISkin
 public static class GUI
 {
     public static GUISkin skin = new();
-    /// <summary>Stand-in only: the buttons drawn in the last frame.</summary>
+    // Stand-in only: the buttons drawn in the last frame.
     public static readonly List<(Rect position, string text)> drawn = new();
 
     public static bool Button(Rect position, string text)
@@ -77,7 +77,7 @@ public static class Debug
 
 public static class PlayerPrefs
 {
-    /// <summary>Stand-in only: what is saved, in memory.</summary>
+    // Stand-in only: what is saved, in memory.
     public static readonly SortedDictionary<string, int> saved = new();
     public static int GetInt(string key) => saved.GetValueOrDefault(key);
     public static void SetInt(string key, int value) => saved[key] = value;
@@ -92,7 +92,7 @@ public static class Application
 {
     public static string loadedLevelName = "";
     public static event Action quitting;
-    /// <summary>Stand-in only: raised once a level has loaded, for the host to build its objects.</summary>
+    // Stand-in only: raised once a level has loaded, for the host to build its objects.
     public static event Action levelLoaded;
     static string pending;
 
@@ -155,7 +155,7 @@ public class Material : Object
 // This machine has no network: an address is answered by the handler that a stand-in registers for its host.
 public class WWW
 {
-    /// <summary>Stand-in only: answers for a path on a host, or null where there is nothing.</summary>
+    // Stand-in only: answers for a path on a host, or null where there is nothing.
     public static readonly Dictionary<string, Func<string, byte[]>> hosts = new();
     public byte[] bytes { get; }
     public string error { get; }

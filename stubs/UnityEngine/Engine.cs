@@ -169,7 +169,7 @@ public class ParticleSystem : Component
     public bool IsAlive(bool withChildren) => Time.time - born < duration;
 }
 
-/// <summary>Stand-in only: the player loop, run a frame at a time by the host.</summary>
+// Stand-in only: the player loop, run a frame at a time by the host.
 public static class Player
 {
     internal static int frames;
