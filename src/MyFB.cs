@@ -74,6 +74,7 @@ public class MyFB : MonoBehaviour
     {
         if (FB.IsLoggedIn)
         {
+            Uid = AccessToken.CurrentAccessToken.UserId.ToString();
             return; // Already logged in
         }
         var permissions = new List<string>() { "public_profile", "email", "user_friends" };
@@ -97,7 +98,7 @@ public class MyFB : MonoBehaviour
             }
             Debug.Log("LOgin Sucess");
 
-            // Uid is set only after a successful login and stays null until then.
+            // Uid is set only once logged in, here or on a later FBLogin, and stays null until then.
             Uid = AccessToken.CurrentAccessToken.UserId.ToString();
             return;
         });
@@ -299,7 +300,7 @@ public class MyFB : MonoBehaviour
     static string objectid = String.Empty;
 
     /// <summary>
-    /// Registers a game life object and keeps part of the raw response as the object id used by ask
+    /// Registers a game life object and keeps the id in its response as the object id used by ask
     /// and send requests.
     /// </summary>
     private void GetObjectId()
@@ -322,9 +323,7 @@ public class MyFB : MonoBehaviour
                 if (r.Error == null && !r.Cancelled)
                 {
                     string response = r.RawResult;
-                    // Takes 16 characters starting at index 7 of the raw JSON; this throws if the
-                    // response is shorter than 23 characters.
-                    response = response.Substring(7, 16);
+                    response = (Facebook.MiniJSON.Json.Deserialize(response) as Dictionary<string, object>)["id"] as string;
                     objectid = response;
 
                 }
@@ -438,10 +437,10 @@ public class MyFB : MonoBehaviour
         Dictionary<string, object> dict = new Dictionary<string, object>();
         List<object> objlist = new List<object>();
 
-        if (!string.IsNullOrEmpty(result.RawResult))
+        if (result.Error == null && !string.IsNullOrEmpty(result.RawResult))
         {
             dict = Facebook.MiniJSON.Json.Deserialize(result.RawResult) as Dictionary<string, object>;
-            // A missing data key throws KeyNotFoundException; an empty list adds nothing.
+            // An error response, which has no data key, and an empty list add nothing.
             objlist = dict["data"] as List<object>;
             if (objlist != null && objlist.Count > 0)
             {
@@ -482,7 +481,7 @@ public class MyFB : MonoBehaviour
         Dictionary<string, object> dict = new Dictionary<string, object>();
         List<object> objlist = new List<object>();
 
-        if (!string.IsNullOrEmpty(result.RawResult))
+        if (result.Error == null && !string.IsNullOrEmpty(result.RawResult))
         {
             dict = Facebook.MiniJSON.Json.Deserialize(result.RawResult) as Dictionary<string, object>;
             objlist = dict["data"] as List<object>;
@@ -549,8 +548,12 @@ public class MyFB : MonoBehaviour
     private void FriendCallBack(IGraphResult result)
     {
         Debug.Log(result.RawResult);
+        if (result.Error != null)
+        {
+            return;
+        }
         JSONObject j = new JSONObject(result.RawResult, -2, false, false);
-        // GetField data returning null makes Count throw when the response has no data.
+        // GetField data returning null would make Count throw; an error response returns above.
         for (int i = 0; i < j.GetField("data").Count; i++)
         {
             string key = j["data"][i]["name"].str;
@@ -599,7 +602,7 @@ public class MyFB : MonoBehaviour
             Dictionary<string, object> dict = new Dictionary<string, object>();
             List<object> objlist = new List<object>();
 
-            if (!string.IsNullOrEmpty(result.RawResult))
+            if (result.Error == null && !string.IsNullOrEmpty(result.RawResult))
             {
                 dict = Facebook.MiniJSON.Json.Deserialize(result.RawResult) as Dictionary<string, object>;
                 objlist = dict["data"] as List<object>;

@@ -61,7 +61,7 @@ public class FacebookTests : OnScene
 
         Assert.Contains(fb.FBFriendList, f => (f.id, f.name, f.level) == ("P1", "Pia", 4));
         Assert.DoesNotContain(fb.FBFriendList, f => f.id == "P2");
-        Assert.Matches("^[0-9]{16}$", (string)objectid.GetValue(null));
+        Assert.Matches("^[0-9]{15}$", (string)objectid.GetValue(null));
         string scores = null;
         FB.API("P3/scores", HttpMethod.GET, r => scores = r.RawResult);
         Assert.Equal("{\"data\":[{\"score\":9}]}", scores);

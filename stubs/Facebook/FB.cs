@@ -48,7 +48,7 @@ public static class Utilities
 public static class FB
 {
     static bool initialized;
-    static long lastId = 1000000000000000;
+    static long lastId = 100000000000000;
     // The Graph: the people who logged in to the app (each a friend of the others), their scores, life objects, app requests.
     static readonly Dictionary<string, string> people = new();
     static readonly Dictionary<string, int> scores = new();
