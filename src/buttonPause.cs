@@ -34,12 +34,11 @@ public class buttonPause : MonoBehaviour {
     }
 
     /// <summary>
-    /// WaitForSeconds uses scaled time, so it works only because timeScale is reset to 1 first; the
-    /// delay argument is unused and 0.25 s is hard-coded.
+    /// WaitForSeconds uses scaled time, so it works only because timeScale is reset to 1 first.
     /// </summary>
     IEnumerator resume(float delay)
     {
-        yield return new WaitForSeconds(0.25f);
+        yield return new WaitForSeconds(delay);
         _shootPause = true;
     }
 
