@@ -74,7 +74,7 @@ public class MyFB : MonoBehaviour
     {
         if (FB.IsLoggedIn)
         {
-            Uid = AccessToken.CurrentAccessToken.UserId.ToString();
+            Uid = AccessToken.CurrentAccessToken.UserId;
             return; // Already logged in
         }
         var permissions = new List<string>() { "public_profile", "email", "user_friends" };
@@ -99,7 +99,7 @@ public class MyFB : MonoBehaviour
             Debug.Log("LOgin Sucess");
 
             // Uid is set only once logged in, here or on a later FBLogin, and stays null until then.
-            Uid = AccessToken.CurrentAccessToken.UserId.ToString();
+            Uid = AccessToken.CurrentAccessToken.UserId;
             return;
         });
     }
@@ -240,22 +240,20 @@ public class MyFB : MonoBehaviour
     {
         FacebookDelegate<IShareResult> callback = result =>
         {
+            if (result.Error != null)
             {
-                if (result.Error != null)
-                {
-                    Debug.Log("Something failed when Sharing " + result.Error);
-                    return;
-                }
-                if (result.Cancelled)
-                {
-                    Debug.Log("User Cancelled while Sharing" + result.Error);
-                    return;
-                }
-
-                Debug.Log("Share SucessFul");
-                PlayerPrefs.SetInt(key, (PlayerPrefs.GetInt(key) + coin));
+                Debug.Log("Something failed when Sharing " + result.Error);
                 return;
             }
+            if (result.Cancelled)
+            {
+                Debug.Log("User Cancelled while Sharing" + result.Error);
+                return;
+            }
+
+            Debug.Log("Share SucessFul");
+            PlayerPrefs.SetInt(key, (PlayerPrefs.GetInt(key) + coin));
+            return;
         };
         FB.FeedShare(id, new Uri(url),name,Caption,Descrption, new Uri(picturelink), string.Empty, callback);
     }
@@ -322,9 +320,7 @@ public class MyFB : MonoBehaviour
 
                 if (r.Error == null && !r.Cancelled)
                 {
-                    string response = r.RawResult;
-                    response = (Facebook.MiniJSON.Json.Deserialize(response) as Dictionary<string, object>)["id"] as string;
-                    objectid = response;
+                    objectid = (Facebook.MiniJSON.Json.Deserialize(r.RawResult) as Dictionary<string, object>)["id"] as string;
 
                 }
                 else
@@ -556,12 +552,12 @@ public class MyFB : MonoBehaviour
         // GetField data returning null would make Count throw; an error response returns above.
         for (int i = 0; i < j.GetField("data").Count; i++)
         {
-            string key = j["data"][i]["name"].str;
-            string key2 = j["data"][i]["id"].str;
+            string name = j["data"][i]["name"].str;
+            string id = j["data"][i]["id"].str;
             if (j["data"][i]["scores"] != null)
             {
                 JSONObject level = j["data"][i]["scores"]["data"][0]["score"];
-                FBFriendList.Add(new Friends(key2, key, int.Parse(level.ToString())));
+                FBFriendList.Add(new Friends(id, name, int.Parse(level.ToString())));
             }
         }
     }
